@@ -1,0 +1,54 @@
+using System.Media;
+using System.Windows.Forms;
+using System.IO.Ports;
+using System.Drawing;
+
+namespace MINEFEN
+{
+    /// <summary>
+    /// Simple UI wrapper window for MINEFEN.
+    /// </summary>
+    public class frmDetailed : Form
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            this.AutoScaleDimensions = new SizeF(6F, 13F);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new Size(292, 343);
+            this.FormBorderStyle = FormBorderStyle.None;
+            this.Name = "frmDetailed";
+            this.StartPosition = FormStartPosition.Manual;
+            this.Text = "VALNEVIO";
+            this.FormClosing += new FormClosingEventHandler(this.frmDetailed_FormClosing);
+            this.ResumeLayout(false);
+        }
+
+        /// <summary>
+        /// Simple constructor, just builds the components
+        /// </summary>
+        public frmDetailed()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Shut down the entire app if the UI gets closed
+        /// </summary>
+        private void frmDetailed_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            Application.Exit();
+        }
+    }
+}
