@@ -774,7 +774,8 @@ namespace MINEFEN
             "None",
             "CSAT",
             "XSAT",
-            "KST"});
+            "KST",
+            "MBT"});
             this.cBoxTrans.Location = new System.Drawing.Point(103, 205);
             this.cBoxTrans.Name = "cBoxTrans";
             this.cBoxTrans.Size = new System.Drawing.Size(100, 21);
@@ -807,7 +808,8 @@ namespace MINEFEN
             "None",
             "HPOD",
             "LPOD",
-            "SPOD"});
+            "SPOD",
+            "ISSPA"});
             this.cBoxAmp.Location = new System.Drawing.Point(103, 170);
             this.cBoxAmp.Name = "cBoxAmp";
             this.cBoxAmp.Size = new System.Drawing.Size(100, 21);
