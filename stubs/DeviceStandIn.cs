@@ -160,7 +160,7 @@ class DeviceStandIn
     [DllImport("libc")]
     static extern uint cfgetospeed(byte[] termios);
 
-    const int O_RDWR = 2, O_NOCTTY = 0x100, PARENB = 0x100, PARODD = 0x200;
+    const int O_RDWR = 2, O_NOCTTY = 0x100, CSTOPB = 0x40, PARODD = 0x200;
     static readonly Dictionary<uint, int> speeds = new Dictionary<uint, int> {
         { 7, 300 }, { 8, 600 }, { 9, 1200 }, { 11, 2400 }, { 12, 4800 }, { 13, 9600 }, { 14, 19200 }, { 15, 38400 } };
 
@@ -174,8 +174,9 @@ class DeviceStandIn
         tcgetattr(ptyFd, termios);
         uint speed = cfgetospeed(termios);
         baud = speeds.ContainsKey(speed) ? speeds[speed] : 0;
+        // a pty keeps 8 data bits and no parity, but keeps the stop bits and the odd flag
         int cflag = BitConverter.ToInt32(termios, 8);
-        format = (cflag & PARENB) == 0 ? 0 : ((cflag & PARODD) == 0 ? 1 : 2);
+        format = (cflag & CSTOPB) == 0 ? 0 : ((cflag & PARODD) == 0 ? 1 : 2);
     }
 
     static void Send(string line)

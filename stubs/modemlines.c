@@ -5,13 +5,18 @@
  * which a pseudo-terminal refuses ("Inappropriate ioctl for device"). Loaded with
  * LD_PRELOAD only when VALNEVIO runs on the stand-in, this answers those two calls
  * on a terminal as a serial port's modem lines would, and hands every other call
- * to the real ioctl.
+ * to the real ioctl. A pty also keeps 8 data bits and no parity whatever is asked,
+ * which glibc's tcsetattr reports as "Invalid argument": on a pty that is let pass
+ * (the stop bits and the odd flag that it keeps tell the stand-in the port format).
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
 #include <stdarg.h>
 #include <sys/ioctl.h>
+#include <sys/stat.h>
+#include <sys/sysmacros.h>
+#include <termios.h>
 #include <unistd.h>
 
 static int modem_lines = TIOCM_DTR | TIOCM_RTS | TIOCM_CTS | TIOCM_DSR | TIOCM_CD;
@@ -40,5 +45,21 @@ int ioctl(int fd, unsigned long request, ...)
             return 0;
         }
     }
+    return result;
+}
+
+int tcsetattr(int fd, int actions, const struct termios *settings)
+{
+    static int (*real_tcsetattr)(int, int, const struct termios *);
+    struct stat st;
+    int result;
+
+    if (!real_tcsetattr)
+        real_tcsetattr = (int (*)(int, int, const struct termios *))dlsym(RTLD_NEXT, "tcsetattr");
+
+    result = real_tcsetattr(fd, actions, settings);
+    /* Unix98 pty slaves have the major numbers 136 to 143 */
+    if (result == -1 && errno == EINVAL && fstat(fd, &st) == 0 && major(st.st_rdev) >= 136 && major(st.st_rdev) <= 143)
+        return 0;
     return result;
 }

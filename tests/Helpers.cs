@@ -20,7 +20,13 @@ namespace VALNEVIO.Tests
 
         public StandIn(params string[] devices) : this(null, devices) { }
 
-        public StandIn(string firmware, params string[] devices)
+        // The devices answer the boot prompt and write an uploaded image to firmware.
+        public static StandIn Booting(string firmware, params string[] devices)
+        {
+            return new StandIn(firmware, devices);
+        }
+
+        StandIn(string firmware, string[] devices)
         {
             Port = "/dev/ttyUSB" + Interlocked.Increment(ref next_port);
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
@@ -72,6 +78,7 @@ namespace VALNEVIO.Tests
             Click(Screen<StartUp>(), "btnStart");
             ConnInfo conn = Screen<ConnInfo>();
             conn.cBoxCommPort.SelectedItem = port;
+            Assert.Equal(port, conn.cBoxCommPort.Text);
             return conn;
         }
 
