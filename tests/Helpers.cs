@@ -50,6 +50,7 @@ namespace VALNEVIO.Tests
         public readonly List<string> Messages = new List<string>();
         public readonly Queue<string> FileNames = new Queue<string>();
         public DialogResult Answer = DialogResult.OK;
+        public bool CancelProgress = false;
         readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
         public readonly background Main;
 
@@ -103,6 +104,18 @@ namespace VALNEVIO.Tests
             Application.DoEvents();
         }
 
+        // Lets the program run until the condition holds, as a user would wait.
+        public static void WaitFor(Func<bool> condition, int seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.True(condition(), "waited " + seconds + " s in vain");
+        }
+
         public string LastMessage
         {
             get { return Messages.Count == 0 ? "" : Messages[Messages.Count - 1]; }
@@ -110,6 +123,8 @@ namespace VALNEVIO.Tests
 
         void AnswerDialogs(object sender, EventArgs e)
         {
+            if (CancelProgress && VALNEVIOUtil.PRB != null && VALNEVIOUtil.PRB.btnCancel.Visible)
+                VALNEVIOUtil.PRB.btnCancel.PerformClick();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
                 Type type = form.GetType();
