@@ -61,7 +61,7 @@ class SimDevice
         for (int i = 2; i < parts.Length; i++)
         {
             int eq = parts[i].IndexOf('=');
-            store[parts[i].Substring(0, eq)] = parts[i].Substring(eq + 1);
+            store[parts[i].Substring(0, eq)] = parts[i].Substring(eq + 1).Replace("\\r", "\r");
         }
     }
 

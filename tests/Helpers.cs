@@ -31,7 +31,7 @@ namespace VALNEVIO.Tests
             Port = "/dev/ttyUSB" + Interlocked.Increment(ref next_port);
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
             string args = root + "/stubs/start.sh --no-program --port " + Port
-                + (firmware == null ? "" : " --firmware " + firmware) + " " + string.Join(" ", devices);
+                + (firmware == null ? "" : " --firmware " + firmware) + " '" + string.Join("' '", devices) + "'";
             process = Process.Start(new ProcessStartInfo("bash", args) { UseShellExecute = false });
             for (int i = 0; i < 100 && !File.Exists(Port); i++) Thread.Sleep(100);
             Thread.Sleep(300);
@@ -90,7 +90,7 @@ namespace VALNEVIO.Tests
 
         public static void Click(Control parent, string name)
         {
-            Button button = Find<Button>(parent, name);
+            Button button = parent.Controls.Find(name, true).OfType<Button>().OrderBy(b => !b.Visible).First();
             Assert.True(button.Enabled, name + " is disabled");
             button.PerformClick();
             Application.DoEvents();

@@ -163,6 +163,24 @@ namespace VALNEVIO.Tests
         }
 
         [Fact]
+        public void UnitWithoutCommsShowsNothingOfTheOther()
+        {
+            using (StandIn standIn = new StandIn("HPOD:001"))
+            using (Ui ui = new Ui())
+            {
+                Redundancy red = Summary(ui, standIn.Port, "HPOD", "001", "None", "");
+                red.listSysType.SelectedIndex = 1;
+                red.txtAmpAddUB.Text = "002";
+                Ui.Click(red, "btnStartPoll");
+                Assert.Equal("125 W", red.txtAmpPowUA.Text);
+                Assert.Equal(Color.Blue, Light(red, "txtAmpBStatus"));
+                Assert.Equal(Color.Black, Light(red, "txtAmpBOnline"));
+                Assert.Equal("   ", red.txtAmpPowUB.Text);
+                Ui.Click(red, "btnStopPoll");
+            }
+        }
+
+        [Fact]
         public void SaveConnWritesTheSettingsOnScreen()
         {
             string file = Path.GetTempFileName() + ".txt";

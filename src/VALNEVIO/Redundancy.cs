@@ -682,6 +682,8 @@ public class Redundancy : System.Windows.Forms.Form
 			{
 				address = pollItem.Key.ToString();
 				devicemodel = pollItem.Value.ToString();
+				is_bold = false;
+				forward_power = "";
 				power = VALNEVIOUtil.FindModelType(address);
 				if (power == "")
 					SetSummaryStatus(devicemodel, address, System.Drawing.Color.Blue, is_bold, forward_power);

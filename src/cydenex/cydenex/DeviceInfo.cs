@@ -1636,7 +1636,7 @@ namespace MINEFEN
                                     {
                                         case "TextBox":
                                             ctrlData = device.FormatConfig(ctrl1.Text, configCtrl.SendFormat);
-                                            if (configCtrl.SendCode == "CID")
+                                            if (configCtrl.SendFormat.StartsWith("T"))
                                             {
                                                 original_config_data = device.FormatConfig(configCtrl.Value, configCtrl.SendFormat);
                                             }
