@@ -54,6 +54,9 @@ namespace VALNEVIO.Tests
             {
                 DeviceInfo info = Open(ui, standIn, spec[0], spec[1]);
                 Assert.Equal(text, Ui.Find<Label>(Page(ui, info, "linkGenInfo"), item).Text);
+                Button back = Ui.Find<Button>(info.frmDetailed1, "btnGenBack");
+                // scaled as the designer's screens are, so that its text shows
+                Assert.Equal((int)System.Math.Round(20 * ui.Main.CurrentAutoScaleDimensions.Height / 13), back.Height);
                 Ui.Click(info.frmDetailed1, "btnGenInfoRefresh");
                 Assert.Equal(text, Ui.Find<Label>(info.frmDetailed1, item).Text);
                 Assert.Same(info.frmDetailed1, ui.Shown);

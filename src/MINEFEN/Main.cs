@@ -32,6 +32,7 @@ namespace MINEFEN
             this.StartPosition = FormStartPosition.Manual;
             this.Text = "VALNEVIO";
             this.FormClosing += new FormClosingEventHandler(this.frmDetailed_FormClosing);
+            this.ControlAdded += new ControlEventHandler(this.frmDetailed_ControlAdded);
             this.ResumeLayout(false);
         }
 
@@ -41,6 +42,14 @@ namespace MINEFEN
         public frmDetailed()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The pages are built after InitializeComponent: scale them as the designer's controls are
+        /// </summary>
+        private void frmDetailed_ControlAdded(object sender, ControlEventArgs e)
+        {
+            e.Control.Scale(new SizeF(this.CurrentAutoScaleDimensions.Width / 6F, this.CurrentAutoScaleDimensions.Height / 13F));
         }
 
         /// <summary>
