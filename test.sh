@@ -6,7 +6,8 @@ cd "$(dirname "$0")"
 dotnet build tests/VALNEVIO.Tests.csproj -c Release -nologo -v q
 mkdir -p stubs/bin
 gcc -shared -fPIC -O2 -o stubs/bin/modemlines.so stubs/modemlines.c -ldl
-runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+runner="$packages/xunit.runner.console/2.9.3/tools/net472"
 run=(env LD_PRELOAD="$PWD/stubs/bin/modemlines.so" mono "$runner/xunit.console.exe" tests/bin/Release/net48/VALNEVIO.Tests.dll -noshadow -parallel none "$@")
 [ -n "$DISPLAY" ] || run=(xvfb-run -a "${run[@]}")
 set +e
