@@ -123,6 +123,8 @@ namespace VALNEVIO.Tests
                 DeviceInfo info = Open(ui, standIn, "LPOD", "003");
                 frmDetailed page = Page(ui, info, "linkConfig");
                 Assert.Equal(1, Ui.Find<ComboBox>(page, "MSK3").SelectedIndex);
+                Ui.Click(page, "btnConApply");
+                Assert.Same(page, info.frmDetailed1);
                 Ui.Find<ComboBox>(page, "MSK2").SelectedIndex = 2;
                 Ui.Click(page, "btnConApply");
                 page = info.frmDetailed1;
