@@ -49,7 +49,6 @@ namespace VALNEVIO.Tests
     {
         public readonly List<string> Messages = new List<string>();
         public readonly Queue<string> FileNames = new Queue<string>();
-        public DialogResult Answer = DialogResult.OK;
         public bool CancelProgress = false;
         readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
         public readonly background Main;
@@ -131,8 +130,9 @@ namespace VALNEVIO.Tests
                 if (type.Name == "MessageBoxForm")
                 {
                     Messages.Add((string)type.GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
-                    form.DialogResult = Answer == DialogResult.OK && ((MessageBoxButtons)type.GetField("msgbox_buttons",
-                        BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)) == MessageBoxButtons.YesNo ? DialogResult.Yes : Answer;
+                    // OK, or Yes where the box asks yes or no
+                    form.DialogResult = (MessageBoxButtons)type.GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .GetValue(form) == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK;
                 }
                 else if (type.Name == "DialogForm")
                 {
