@@ -12,6 +12,8 @@
 //   log KEY ENTRY    an entry of the log that the query KEY reads one by one
 //   rewind CMD       CMD restarts every log;  clear CMD KEY: CMD empties the log KEY
 //   address KEY, baud KEY, format KEY: the answers that hold those settings
+//   switch CMD KEY   a command starting with CMD puts this device online, as a redundant pair's
+//                    switch does: KEY becomes 1 here and 0 on the other devices of its model
 // The device hears a request only at its own baud rate and port format, as the pty is set.
 // With --firmware, a bare "U" starts boot mode and the uploaded image is written to FILE.
 using System;
@@ -29,7 +31,8 @@ class SimDevice
     Dictionary<string, string> clears = new Dictionary<string, string>();
     Dictionary<string, List<string>> logs = new Dictionary<string, List<string>>();
     Dictionary<string, int> logPos = new Dictionary<string, int>();
-    string addressKey, baudKey, formatKey;
+    string addressKey, baudKey, formatKey, switchCmd, switchKey;
+    public static List<SimDevice> Bus = new List<SimDevice>();
 
     public SimDevice(string dataDir, string spec)
     {
@@ -47,6 +50,7 @@ class SimDevice
                 case "address": addressKey = words[1]; break;
                 case "baud": baudKey = words[1]; break;
                 case "format": formatKey = words[1]; break;
+                case "switch": switchCmd = words[1]; switchKey = words[2]; break;
                 case "log":
                     if (!logs.ContainsKey(words[1])) logs[words[1]] = new List<string>();
                     logs[words[1]].Add(words[2].Replace("\\r", "\r"));
@@ -120,6 +124,12 @@ class SimDevice
             return head;
         }
         if (actions.Contains(command)) return head;
+        if (switchCmd != null && command.StartsWith(switchCmd))
+        {
+            foreach (SimDevice device in Bus)
+                if (device.Model == Model) device.store[switchKey] = device == this ? "1" : "0";
+            return head;
+        }
 
         if (kind == '?' || (kind == '_' && arg == ""))
         {
@@ -190,7 +200,7 @@ class DeviceStandIn
     {
         string pty = null, firmware = null;
         string dataDir = Path.Combine(Path.GetDirectoryName(typeof(DeviceStandIn).Assembly.Location), "..", "devices");
-        List<SimDevice> devices = new List<SimDevice>();
+        List<SimDevice> devices = SimDevice.Bus;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--pty") pty = args[++i];

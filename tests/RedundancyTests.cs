@@ -158,6 +158,14 @@ namespace VALNEVIO.Tests
                 Assert.Equal(Color.Black, Light(red, "txtAmpBOnline"));
                 Ui.Click(red, "btnSwitchover");
                 Ui.WaitFor(() => ui.Messages.Contains("Placing unit B online"), 15);
+                Ui.WaitFor(() => Light(red, "txtAmpAOnline") == Color.Black, 15);
+                Assert.Equal(Color.Black, Light(red, "txtAmpAOnline"));
+                Assert.Equal(Color.LawnGreen, Light(red, "txtAmpBOnline"));
+                Ui.Click(red, "btnSwitchover");
+                Ui.WaitFor(() => Light(red, "txtAmpAOnline") == Color.LawnGreen, 20);
+                Assert.Contains("Placing unit A online", ui.Messages);
+                Assert.Equal(Color.LawnGreen, Light(red, "txtAmpAOnline"));
+                Assert.Equal(Color.Black, Light(red, "txtAmpBOnline"));
                 Ui.Click(red, "btnStopPoll");
             }
         }
