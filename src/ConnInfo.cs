@@ -442,10 +442,10 @@ namespace MINEFEN
             strFilename = dialog.FileName;
 
             // open file for reading
-            FileStream fileStream = new FileStream(strFilename, FileMode.Open);
+            FileStream fileStream = new FileStream(strFilename, FileMode.Open, FileAccess.Read);
             BinaryReader binReader = new BinaryReader(fileStream);
 
-            long num_blocks = fileStream.Length / 135;  //135 bytes in size (block size used by Jalvevik when transmitting). Last block size reqd is <= 135 bytes
+            long num_blocks = (fileStream.Length + 134) / 135;  //135 bytes in size (block size used by Jalvevik when transmitting). Last block size reqd is <= 135 bytes
             int block_num = 0; //block counter for sequential positioning
             byte[] block = new byte[135];
 

@@ -15,7 +15,8 @@
 //   switch CMD KEY   a command starting with CMD puts this device online, as a redundant pair's
 //                    switch does: KEY becomes 1 here and 0 on the other devices of its model
 // The device hears a request only at its own baud rate and port format, as the pty is set.
-// With --firmware, a bare "U" starts boot mode and the uploaded image is written to FILE.
+// With --firmware, a bare "U" starts boot mode and the uploaded image is written to FILE,
+// in 135-byte blocks; a shorter last block ends when the sender pauses.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -221,8 +222,17 @@ class DeviceStandIn
         List<byte> block = null;
         byte[] buffer = new byte[4096];
         int count;
-        while ((count = input.Read(buffer, 0, buffer.Length)) > 0)
+        System.Threading.Tasks.Task<int> reading;
+        while ((reading = input.ReadAsync(buffer, 0, buffer.Length)) != null)
         {
+            if (block != null && block.Count > 0 && !reading.Wait(300))
+            {
+                using (FileStream image = new FileStream(firmware, FileMode.Append))
+                    image.Write(block.ToArray(), 0, block.Count);
+                block.Clear();
+                Send("SEND BLOCK");
+            }
+            if ((count = reading.Result) <= 0) break;
             if (block != null)
             {
                 // boot mode: 135-byte blocks until "UPLOAD DONE"

@@ -39,7 +39,7 @@ namespace VALNEVIO.Tests
 
         public void Dispose()
         {
-            Process.Start("kill", process.Id.ToString()).WaitForExit();
+            if (!process.HasExited) Process.Start("kill", process.Id.ToString()).WaitForExit();
             process.WaitForExit(5000);
         }
     }

@@ -40,6 +40,11 @@ namespace VALNEVIO.Tests
             Assert.Equal("43.50 dBm", hpod.GetConfig("RMS").Value);
             hpod.EvaluateDeviceResponse("RMS", "FWPWR=4");
             Assert.Equal(" ", hpod.GetConfig("RMS").Value);
+            using (Ui ui = new Ui())
+            {
+                hpod.EvaluateDeviceResponse("RMS", "FWPWR=0.5\rREFVT=2.50");
+                Assert.StartsWith("HPOD answer to RMS could not be read", ui.LastMessage);
+            }
         }
 
         [Fact]
@@ -124,6 +129,12 @@ namespace VALNEVIO.Tests
             Assert.Equal(Color.Green, labels[0].ForeColor);
             Assert.Equal("Fan#2 State:    FLT", labels[1].Text);
             Assert.Equal(Color.Red, labels[1].ForeColor);
+            foreach (Draw_Handler_Del rla in new Draw_Handler_Del[] { HPOD.show_RLA, SPOD.show_RLA })
+            {
+                labels = Draw(rla, "SMFT1=OK\r35WF1=FLT", 2);
+                Assert.Equal(Color.Green, labels[0].ForeColor);
+                Assert.Equal(Color.Red, labels[1].ForeColor);
+            }
         }
 
         [Fact]

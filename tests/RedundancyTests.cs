@@ -14,7 +14,7 @@ namespace VALNEVIO.Tests
         {
             string image = Path.GetTempFileName(), received = Path.GetTempFileName() + ".bin";
             string file = Path.ChangeExtension(image, ".ccc");
-            byte[] data = new byte[135 * 4];
+            byte[] data = new byte[135 * 3 + 50];
             new System.Random(7).NextBytes(data);
             File.WriteAllBytes(file, data);
             using (StandIn standIn = StandIn.Booting(received, "SPOD:001"))
@@ -88,6 +88,20 @@ namespace VALNEVIO.Tests
                 Ui.Click(red, "btnStopPoll");
                 Assert.Equal(Color.Black, Light(red, "txtAmpAStatus"));
                 Assert.Equal("", red.linkAmpA.Text);
+                Assert.False(red.timer_red.Enabled);
+            }
+        }
+
+        [Fact]
+        public void PollStopsWhenThePortIsLost()
+        {
+            using (StandIn standIn = new StandIn("HPOD:001"))
+            using (Ui ui = new Ui())
+            {
+                Redundancy red = Summary(ui, standIn.Port, "HPOD", "001", "None", "");
+                Ui.Click(red, "btnStartPoll");
+                standIn.Dispose();
+                Ui.WaitFor(() => red.btnStartPoll.Enabled, 15);
                 Assert.False(red.timer_red.Enabled);
             }
         }

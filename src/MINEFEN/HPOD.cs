@@ -190,7 +190,7 @@ namespace MINEFEN
                 top += height + 5;
 
                 //Paint color to Label
-                if (stats[i].IndexOf("FLT") >= 0 || stats[i].IndexOf("FT") >= 0)
+                if (temp[1].IndexOf("FLT") >= 0 || temp[1].IndexOf("FT") >= 0)
                     DeviceInfo.PaintStatusColor(StatusColor.red, label);
                 else if (stats[i].IndexOf("OK") >= 0)
                     DeviceInfo.PaintStatusColor(StatusColor.green, label);
@@ -608,7 +608,7 @@ namespace MINEFEN
             }
             catch (Exception)
             {
-                MessageBox.Show("HPOD is ready.");
+                MessageBox.Show("HPOD answer to " + _request + " could not be read:\r\n" + _response, "VALNEVIO");
             }
         }
     }

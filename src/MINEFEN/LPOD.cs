@@ -636,7 +636,7 @@ namespace MINEFEN
                 }
                 catch (Exception)
                 {
-                    MessageBox.Show("LPOD is ready.");
+                    MessageBox.Show("LPOD answer to " + _request + " could not be read:\r\n" + _response, "VALNEVIO");
                 }
             }
         }

@@ -534,7 +534,7 @@ namespace MINEFEN
                             break;
                     }
                 }
-                catch (Exception) { MessageBox.Show("MBT is ready."); };
+                catch (Exception) { MessageBox.Show("MBT answer to " + _request + " could not be read:\r\n" + _response, "VALNEVIO"); };
             }
         }
         #endregion Overrides

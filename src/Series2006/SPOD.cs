@@ -201,7 +201,7 @@ namespace MINEFEN
 				lbl.Width = 200;
 				lbl.Height = height;
 				top += height + 5;
-				if (data.IndexOf("FLT") >= 0 || data.IndexOf("FT") >= 0) 
+				if (tmpText[1].IndexOf("FLT") >= 0 || tmpText[1].IndexOf("FT") >= 0) 
 				{
 					DeviceInfo.PaintStatusColor(StatusColor.red, lbl);
 				} 
@@ -599,7 +599,7 @@ namespace MINEFEN
 			}
 			catch(Exception)
 			{
-				MessageBox.Show("SPOD is ready.");
+				MessageBox.Show("SPOD answer to " + _request + " could not be read:\r\n" + _response, "VALNEVIO");
 			}
 		}
 	}

@@ -1088,7 +1088,7 @@ public class Redundancy : System.Windows.Forms.Form
 		m.Close();
 		this.Enabled = true;
 		this.BringToFront();
-		timer_red.Enabled = true;
+		timer_red.Enabled = !btnStartPoll.Enabled;
 	}
 }
 }

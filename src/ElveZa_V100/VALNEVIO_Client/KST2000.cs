@@ -548,7 +548,7 @@ namespace MINEFEN
                 }
                 catch (Exception)
                 {
-                    System.Windows.Forms.MessageBox.Show("KST is ready.");
+                    System.Windows.Forms.MessageBox.Show("KST answer to " + _request + " could not be read:\r\n" + _response, "VALNEVIO");
                 }
             }
 

@@ -757,7 +757,7 @@ namespace MINEFEN
 				}
 				catch(Exception ex)
 				{
-					MessageBox.Show("CSAT is ready.");
+					MessageBox.Show("CSAT answer to " + _request + " could not be read:\r\n" + _response, "VALNEVIO");
 				}
 			}
 		}

@@ -426,7 +426,7 @@ namespace MINEFEN
 				}
 				catch (Exception)
 				{
-					MessageBox.Show("ISSPA is ready.");
+					MessageBox.Show("ISSPA answer to " + _request + " could not be read:\r\n" + _response, "VALNEVIO");
 				}
 			}
 		}
