@@ -222,9 +222,9 @@ class DeviceStandIn
         List<byte> block = null;
         byte[] buffer = new byte[4096];
         int count;
-        System.Threading.Tasks.Task<int> reading;
-        while ((reading = input.ReadAsync(buffer, 0, buffer.Length)) != null)
+        while (true)
         {
+            System.Threading.Tasks.Task<int> reading = input.ReadAsync(buffer, 0, buffer.Length);
             if (block != null && block.Count > 0 && !reading.Wait(300))
             {
                 using (FileStream image = new FileStream(firmware, FileMode.Append))
