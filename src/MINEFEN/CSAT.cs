@@ -708,7 +708,7 @@ namespace MINEFEN
 								SetConfig("LCW", _response.Substring(1,2));
 								SetConfig("LFL", _response.Substring(3,1));
 							}
-							catch(Exception ex)
+							catch(Exception)
 							{
 							}
 							break;
@@ -755,7 +755,7 @@ namespace MINEFEN
 							break;
 					}
 				}
-				catch(Exception ex)
+				catch(Exception)
 				{
 					MessageBox.Show("CSAT answer to " + _request + " could not be read:\r\n" + _response, "VALNEVIO");
 				}

@@ -647,8 +647,6 @@ namespace MINEFEN
         }
         private void textbox_num_only(object sender, KeyPressEventArgs e)
         {
-            char uCase = Char.ToUpper(e.KeyChar);
-
             if (!Char.IsDigit(e.KeyChar) && !Char.IsControl(e.KeyChar))
                 e.Handled = true;
         }

@@ -164,9 +164,9 @@ namespace MINEFEN
             }
 
             if (splitTag.Length > 2)
-                deviceAddress = splitTag.GetValue(2).ToString();
+                deviceAddress = splitTag[2];
             else
-                deviceAddress = splitTag.GetValue(1).ToString();
+                deviceAddress = splitTag[1];
         }
 
         private void DeviceInfo_FormClosing(object sender, FormClosingEventArgs e)
@@ -589,9 +589,8 @@ namespace MINEFEN
                     label_width = 20;
                     label_left = 247;
                     label_top = 15;
-                    foreach (object ctrl in listofControls)
+                    foreach (VALNEVIODeviceStatus status in listofControls)
                     {
-                        VALNEVIODeviceStatus status = (VALNEVIODeviceStatus)ctrl;
                         Label lbl = new Label();
                         lbl.Name = status.Name;
                         lbl.Width = label_left;
@@ -605,7 +604,7 @@ namespace MINEFEN
                             {
                                 lbl.Font = new System.Drawing.Font("Courier New", lbl.Font.Size);
                             }
-                            catch (Exception exe)
+                            catch (Exception)
                             {
                                 MessageBox.Show("Polling Finished.");
                             }
@@ -699,9 +698,8 @@ namespace MINEFEN
                     label_width = 20;
                     label_left = 184;
                     label_top = 15;
-                    foreach (object ctrl in listofControls)
+                    foreach (VALNEVIODeviceStatus status in listofControls)
                     {
-                        VALNEVIODeviceStatus status = (VALNEVIODeviceStatus)ctrl;
                         string[] tokens = status.Label.Split(",".ToCharArray());
                         Label lbl = new Label();
                         lbl.Name = "lbl" + status.Name;
@@ -775,9 +773,8 @@ namespace MINEFEN
                     label_width = 20;
                     label_left = 184;
                     label_top = 15;
-                    foreach (object ctrl in listofControls)
+                    foreach (VALNEVIODeviceStatus status in listofControls)
                     {
-                        VALNEVIODeviceStatus status = (VALNEVIODeviceStatus)ctrl;
                         string[] tokens = status.Label.Split(",".ToCharArray());
                         Label lbl = new Label();
                         lbl.Name = "lbl" + status.Name;
@@ -817,7 +814,7 @@ namespace MINEFEN
                                 txt.ScrollBars = ScrollBars.Both;
                                 txt.WordWrap = false;
                                 try { txt.Font = new System.Drawing.Font("Courier New", txt.Font.Size); }
-                                catch (Exception exe)
+                                catch (Exception)
                                 {
                                     MessageBox.Show("Polling Finished.");
                                 }
@@ -845,9 +842,8 @@ namespace MINEFEN
             {
                 case "Monitored Status":
                     #region "Refresh Monitored Status"
-                    foreach(object ctr in frmDetailed1.Controls)
+                    foreach(Control cc in frmDetailed1.Controls)
                     {
-                        Control cc = (Control)ctr;
                         if(cc.Name=="TabControl1")
                         {
                             TabControl tc1 = (TabControl)cc;
@@ -873,12 +869,10 @@ namespace MINEFEN
                         }
                     }
                     //remove tab control 1
-                    foreach(object ctr in frmDetailed1.Controls)
+                    foreach(Control cc in frmDetailed1.Controls)
                     {
-                        Control cc=(Control)ctr;
                         if(cc.Name=="TabControl1")
                         {
-                            TabControl tc1=(TabControl)cc;
                             cc.Dispose();
                             break;
                         }
@@ -903,9 +897,8 @@ namespace MINEFEN
 
                     //recover the selected index
 
-                    foreach (object ctr in frmDetailed1.Controls)
+                    foreach (Control cc in frmDetailed1.Controls)
                     {
-                        Control cc = (Control)ctr;
                         if (cc.Name == "TabControl1")
                         {
                             TabControl tc1 = (TabControl)cc;
@@ -1200,7 +1193,6 @@ namespace MINEFEN
                 {
                     Control control = new Control();
                     Label label = new Label();
-                    bool needLabel = true;
                     label.Name = "lbl" + config.Name;
                     label.Text = config.Label;
                     label.Top = ctrl_top + 3;
@@ -1232,7 +1224,7 @@ namespace MINEFEN
                                 if (config.Value != "")
                                     combo.SelectedIndex = Convert.ToInt32(config.Value);
                             }
-                            catch (Exception e) { }
+                            catch (Exception) { }
                             control = combo;
                             break;
                         case SelectionType.ComboBoxSimple:
@@ -1250,7 +1242,7 @@ namespace MINEFEN
                                 if (config.Value != "")
                                     combo2.SelectedIndex = Convert.ToInt32(config.Value);
                             }
-                            catch (Exception e) { }
+                            catch (Exception) { }
                             control = combo2;
                             break;
                         case SelectionType.Text:
@@ -1497,9 +1489,8 @@ namespace MINEFEN
                         DrawDetailPage(device.GeneralInfoPoll, "General Information", device.GenInfoList);
                         break;
                     case "btnConRefresh":
-                        foreach (object ctr in frmDetailed1.Controls)
+                        foreach (Control cc in frmDetailed1.Controls)
                         {
-                            Control cc = (Control)ctr;
                             if (cc.Name == "TabControl1")
                             {
                                 TabControl tc1 = (TabControl)cc;
@@ -1508,9 +1499,8 @@ namespace MINEFEN
                             }
                         }
                         DrawDetailPage(device.ConfigPoll, "Configuration", device.ConfigList);
-                        foreach (object ctr in frmDetailed1.Controls)
+                        foreach (Control cc in frmDetailed1.Controls)
                         {
-                            Control cc = (Control)ctr;
                             if (cc.Name == "TabControl1")
                             {
                                 TabControl tc1 = (TabControl)cc;
@@ -1520,9 +1510,8 @@ namespace MINEFEN
                         }
                         break;
                     case "btnStatusRefresh":
-                        foreach (object ctr in frmDetailed1.Controls)
+                        foreach (Control cc in frmDetailed1.Controls)
                         {
-                            Control cc = (Control)ctr;
                             if (cc.Name == "TabControl1")
                             {
                                 TabControl tc1 = (TabControl)cc;
@@ -1531,9 +1520,8 @@ namespace MINEFEN
                             }
                         }
                         DrawDetailPage(device.MonitorStatusPoll, "Monitored Status", device.StatusList);
-                        foreach (object ctr in frmDetailed1.Controls)
+                        foreach (Control cc in frmDetailed1.Controls)
                         {
-                            Control cc = (Control)ctr;
                             if (cc.Name == "TabControl1")
                             {
                                 TabControl tc1 = (TabControl)cc;
@@ -1616,26 +1604,24 @@ namespace MINEFEN
                     {
                         foreach (TabPage tabPage1 in tabControl1.TabPages)
                         {
-                            foreach (object ctrl in tabPage1.Controls)
+                            foreach (Control ctrl in tabPage1.Controls)
                             {
-                                Control ctrl1 = (Control)ctrl;
-                                if (ctrl1.GetType().Name == "Panel")
+                                if (ctrl.GetType().Name == "Panel")
                                 {
-                                    panelConfig = ((Panel)ctrl1);
+                                    panelConfig = ((Panel)ctrl);
                                     break;
                                 }
                             }
                             if (panelConfig != null)
                             {
-                                foreach (object ctrl in panelConfig.Controls)
+                                foreach (Control ctrl in panelConfig.Controls)
                                 {
-                                    Control ctrl1 = (Control)ctrl;
                                     ctrlData = "";
-                                    configCtrl = device.GetConfig(ctrl1.Name);
-                                    switch (ctrl1.GetType().Name)
+                                    configCtrl = device.GetConfig(ctrl.Name);
+                                    switch (ctrl.GetType().Name)
                                     {
                                         case "TextBox":
-                                            ctrlData = device.FormatConfig(ctrl1.Text, configCtrl.SendFormat);
+                                            ctrlData = device.FormatConfig(ctrl.Text, configCtrl.SendFormat);
                                             if (configCtrl.SendFormat.StartsWith("T"))
                                             {
                                                 original_config_data = device.FormatConfig(configCtrl.Value, configCtrl.SendFormat);
@@ -1650,7 +1636,7 @@ namespace MINEFEN
                                         case "ComboBox":
                                             if(configCtrl.apply_handler==null)
                                             {
-                                                ComboBox ctrlCombo1 = (ComboBox)ctrl1;
+                                                ComboBox ctrlCombo1 = (ComboBox)ctrl;
                                                 FieldsSelected = configCtrl.ValidationData.Split("|".ToCharArray());
                                                 string[] codeSelected=new string[20];
                                                 if (FieldsSelected.Length > 1)
@@ -1679,7 +1665,7 @@ namespace MINEFEN
                                             }
                                             else
                                             {
-                                                ComboBox ctrlCombo1 = (ComboBox)ctrl1;
+                                                ComboBox ctrlCombo1 = (ComboBox)ctrl;
                                                 ctrlData=configCtrl.apply_handler(Convert.ToString(ctrlCombo1.SelectedIndex), configCtrl.Value);
                                             }
                                             break;
@@ -1731,9 +1717,8 @@ namespace MINEFEN
             parentS.Enabled = false;
 
             int selected_tab_index = 0;
-            foreach (object ctr in frmDetailed1.Controls)
+            foreach (Control cc in frmDetailed1.Controls)
             {
-                Control cc = (Control)ctr;
                 if (cc.Name == "TabControl1")
                 {
                     TabControl tc1 = (TabControl)cc;
@@ -1742,9 +1727,8 @@ namespace MINEFEN
                 }
             }
             DrawDetailPage(device.ConfigPoll, "Configuration", device.ConfigList);
-            foreach (object ctr in frmDetailed1.Controls)
+            foreach (Control cc in frmDetailed1.Controls)
             {
-                Control cc = (Control)ctr;
                 if (cc.Name == "TabControl1")
                 {
                     TabControl tc1 = (TabControl)cc;

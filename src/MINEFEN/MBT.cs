@@ -442,9 +442,8 @@ namespace MINEFEN
                             SetStatus("RCS", _response, StatusColor.none);
                             string[] lines = _response.Split('\r');
                             string[] cmds = new string[] { "UFQ", "DFQ", "UAT", "DAT", "AMP", "UMU", "DMU", "CLD", "AFR" };
-                            foreach (string d in lines)
+                            foreach (string s in lines)
                             {
-                                string s = d;
                                 string[] elements1 = s.Split('=');
                                 if (elements1.Length == 2)
                                 {
@@ -466,9 +465,8 @@ namespace MINEFEN
                             break;
                         case "RUS":
                             string[] lines1 = _response.Split('\r');
-                            foreach (string d in lines1)
+                            foreach (string s in lines1)
                             {
-                                string s = d;
                                 string[] elements2 = s.Split('=');
                                 if (elements2.Length == 2)
                                 {

@@ -546,8 +546,7 @@ public class Redundancy : System.Windows.Forms.Form
 		bool processed = false;
 		bool validated = true;
 		int count = 0;
-		string stringSeparators = " ";
-		char[] separators = stringSeparators.ToCharArray();
+		char[] separators = { ' ' };
 
 		deviceAddColl.Clear();
 
@@ -557,7 +556,7 @@ public class Redundancy : System.Windows.Forms.Form
 			{
 				try
 				{
-					deviceAddColl.Add(txtAmpAddUA.Text.Trim(), lblAmpUA.Text.Split(separators).GetValue(0));
+					deviceAddColl.Add(txtAmpAddUA.Text.Trim(), lblAmpUA.Text.Split(separators)[0]);
 					count++;
 					lblAmpUA.BackColor = System.Drawing.Color.White;
 				}
@@ -582,7 +581,7 @@ public class Redundancy : System.Windows.Forms.Form
 			{
 				try
 				{
-					deviceAddColl.Add(txtTransAddUA.Text.Trim(), lblTransUA.Text.Split(separators).GetValue(0));
+					deviceAddColl.Add(txtTransAddUA.Text.Trim(), lblTransUA.Text.Split(separators)[0]);
 					count++;
 					lblTransUA.BackColor = System.Drawing.Color.White;
 				}
@@ -609,7 +608,7 @@ public class Redundancy : System.Windows.Forms.Form
 				{
 					try
 					{
-						deviceAddColl.Add(txtAmpAddUB.Text.Trim(), lblAmpUB.Text.Split(separators).GetValue(0));
+						deviceAddColl.Add(txtAmpAddUB.Text.Trim(), lblAmpUB.Text.Split(separators)[0]);
 						count++;
 						lblAmpUB.BackColor = System.Drawing.Color.White;
 					}
@@ -634,7 +633,7 @@ public class Redundancy : System.Windows.Forms.Form
 				{
 					try
 					{
-						deviceAddColl.Add(txtTransAddUB.Text.Trim(), lblTransUB.Text.Split(separators).GetValue(0));
+						deviceAddColl.Add(txtTransAddUB.Text.Trim(), lblTransUB.Text.Split(separators)[0]);
 						count++;
 						lblTransUB.BackColor = System.Drawing.Color.White;
 					}
@@ -800,7 +799,7 @@ public class Redundancy : System.Windows.Forms.Form
 				else
 					statusText.BackColor = link_color;
 
-				statusLink.Text = defLabel.Text.Split(' ').GetValue(0) + "-" + arrAddText[i].Text.Trim();
+				statusLink.Text = defLabel.Text.Split(' ')[0] + "-" + arrAddText[i].Text.Trim();
 
 				if (is_bold && link_color != System.Drawing.Color.Blue)
 				{

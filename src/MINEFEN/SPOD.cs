@@ -121,7 +121,7 @@ namespace MINEFEN
 								   {"BUC","BUC"},
 								   {"REF","Reference"}};
 
-			string[] responses = status.Value.Split(new char[] {(char) 13});
+			string[] responses = status.Value.Split('\r');
 
 			for (int i = 0; i < responses.Length; i++) 
 			{
@@ -174,7 +174,7 @@ namespace MINEFEN
 								   {"35WF1","35 Watt FET 1"},
 								   {"35WF2","35 Watt FET 2"}};
 
-			string[] responses = status.Value.Split(new char[] {(char) 13});
+			string[] responses = status.Value.Split('\r');
 
 			for (int i = 0; i < responses.Length; i++) 
 			{
@@ -231,7 +231,7 @@ namespace MINEFEN
 								   {"A10V2","Amplifier 10V2", "V"},
 								   {"FWPWR","Forward RF Power", "dBm"},
 								   {"REFVT","Reference Voltage", "V"}};
-			string[] responses = status.Value.Split(new char[] {(char) 13});
+			string[] responses = status.Value.Split('\r');
 
 			for (int i = 0; i < responses.Length; i++) 
 			{
@@ -274,7 +274,7 @@ namespace MINEFEN
 								   {"RN5_V","-5V RF Power Supply", "V"},
 								   {"ATEMP","A Temperature", "C"},
 								   {"PWR","Power", "dBm"}};
-			string[] responses = status.Value.Split(new char[] {(char) 13});
+			string[] responses = status.Value.Split('\r');
 
 			for (int i = 0; i < responses.Length; i++) 
 			{
@@ -311,7 +311,7 @@ namespace MINEFEN
 
 		static public int show_RFS(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
 		{
-			string[] responses = status.Value.Split(new char[] {(char) 13});
+			string[] responses = status.Value.Split('\r');
 
 			for (int i = 0; i < responses.Length; i++) 
 			{
@@ -489,7 +489,7 @@ namespace MINEFEN
 					}
 					case "RCS":
 					{
-						tmp_dim = _response.Split((char) 13);
+						tmp_dim = _response.Split('\r');
 						foreach(string st in tmp_dim)
 						{
 							string[] tmp_keyVal = st.Split('=');

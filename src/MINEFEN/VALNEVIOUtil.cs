@@ -81,7 +81,7 @@ namespace MINEFEN
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
             }
         }
         public static void CloseSerialConn()
@@ -139,7 +139,7 @@ namespace MINEFEN
             catch (Exception e)
             {
 
-                return "Error: " + e.Message.ToString();
+                return "Error: " + e.Message;
             }
         }
         public static String SendFirmwareData(string _Message, int _Timeout)
@@ -188,7 +188,7 @@ namespace MINEFEN
             catch (Exception e)
             {
 
-                return "Error: " + e.Message.ToString();
+                return "Error: " + e.Message;
             }
         }
 
@@ -243,7 +243,7 @@ namespace MINEFEN
             }
             catch (Exception e)
             {
-                return "Error: " + e.Message.ToString();
+                return "Error: " + e.Message;
             }
         }
 
@@ -259,7 +259,7 @@ namespace MINEFEN
 
             padString += _add;
 
-            return padString.ToString();
+            return padString;
         }
         public static String DecodeResponse(string _request, string _response, string unused_address)
         {
