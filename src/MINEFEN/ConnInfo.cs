@@ -215,7 +215,7 @@ namespace MINEFEN
                     return;
                 }
 
-                int IS_KST;
+                int search_type;
                 DialogResult answer;
                 string CommPort = this.cBoxCommPort.Text;
 
@@ -230,20 +230,20 @@ namespace MINEFEN
                 VALNEVIOUtil.CloseSerialConn();
 
                 if (this.cBoxTrans.Text == "KST")
-                    IS_KST = 1;
+                    search_type = 1;
                 else if (this.cBoxAmp.Text == "SPOD")
-                    IS_KST = 2;
+                    search_type = 2;
                 else if (this.cBoxAmp.Text == "HPOD")
-                    IS_KST = 2;
+                    search_type = 2;
                 else
-                    IS_KST = 0; // the device type is unknown
+                    search_type = 0; // the device type is unknown
 
-                if (IS_KST==1) 
+                if (search_type==1) 
                     answer = MessageBox.Show("This action will search for a KST device.\r\n"+
                                    "It will reset remote address to '001' and baud rate to '9600'",
                                   "VALNEVIO warning", MessageBoxButtons.OKCancel,
                              MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-                else if (IS_KST == 2)
+                else if (search_type == 2)
                     answer = MessageBox.Show("This action will search for a SPOD or HPOD.\r\n"+
                                    "It will reset remote address to '001' and baud rate to '9600'",
                                   "VALNEVIO warning", MessageBoxButtons.OKCancel,
@@ -255,7 +255,7 @@ namespace MINEFEN
                 if (answer == DialogResult.OK)
                 {
                     this.Enabled = false;
-                    if( find_device(IS_KST) )
+                    if( find_device(search_type) )
                     {
                         MessageBox.Show("Device not found.\r\nMake sure the device type is correct.\r\n"+
                                         "Try a different port format.", "ConnInfo");
@@ -272,7 +272,7 @@ namespace MINEFEN
             this.Focus();
         }
 
-        private bool find_device(int is_KST)
+        private bool find_device(int search_type)
         {
             int[] SPODrate  = { 300, 600, 1200, 2400, 4800, 19200,         9600 };
             int[] CSATrate  = { 1200, 2400, 4800, 19200, 38400, 9600            };
@@ -284,7 +284,7 @@ namespace MINEFEN
             VALNEVIOUtil.PRB_show(this);
             VALNEVIOUtil.PRB_set(14);
             
-            if (is_KST==1) 
+            if (search_type==1) 
                 BR = SPODrate;
 
             foreach (int rate in BR)
@@ -293,16 +293,16 @@ namespace MINEFEN
                 if( VALNEVIOUtil.myPort != null && VALNEVIOUtil.myPort.IsOpen )
                 {
                     // Set addresses to '1' and '0001' respectively
-                    if( is_KST == 1 )
+                    if( search_type == 1 )
                         VALNEVIOUtil.SendSerialData("AS_1", "0");
-                    else if( is_KST == 2 )
+                    else if( search_type == 2 )
                         VALNEVIOUtil.SendSerialData("SPA=0001", "0");
                     else
                         VALNEVIOUtil.SendSerialData("SPA=0001", "0");
 
                     if (rate != 9600)
                     {
-                        if (is_KST == 1)
+                        if (search_type == 1)
                             VALNEVIOUtil.SendSerialData("BR_9600", "1");
                         else
                             VALNEVIOUtil.SendSerialData("SBR=9600", "1");
@@ -497,7 +497,7 @@ namespace MINEFEN
                     result = "Upload complete. Please recycle power.\r\n" + result;
                 }
                 else
-                    result = "Firmware upload failed.\r\nError sent from device: " + result + VALNEVIOUtil.debug123_msg;
+                    result = "Firmware upload failed.\r\nError sent from device: " + result + VALNEVIOUtil.debug_msg;
             }
             else result = "Firmware upload failed.\r\nError unable to open device boot process for uploading firmware.\r\n" + result;
 

@@ -398,9 +398,9 @@ namespace MINEFEN
                     VALNEVIOUtil.PRB_show(this);
                     VALNEVIOUtil.PRB_set(device.EventsAlarmsPoll.Length);
 
-                    foreach (string modReceived in device.EventsAlarmsPoll)
+                    foreach (string poll_cmd in device.EventsAlarmsPoll)
                     {
-                        switch (modReceived)
+                        switch (poll_cmd)
                         {
                             case "CLSF_":
                                 KST2000 kst = (KST2000)device;
@@ -431,22 +431,22 @@ namespace MINEFEN
                             case "IEP=":
                             case "IAP=1":
                             case "IEP=1":
-                                strResponse = VALNEVIOUtil.SendSerialData(modReceived, deviceAddress);
+                                strResponse = VALNEVIOUtil.SendSerialData(poll_cmd, deviceAddress);
                                 break;
                             case "LNA?":
                             case "LAA_":
                             case "RNE?":
                                 while (getNextEvent)
                                 {
-                                    strResponse = VALNEVIOUtil.SendSerialData(modReceived, deviceAddress);
-                                    decodeResponse = VALNEVIOUtil.DecodeResponse(modReceived, strResponse, deviceAddress);
+                                    strResponse = VALNEVIOUtil.SendSerialData(poll_cmd, deviceAddress);
+                                    decodeResponse = VALNEVIOUtil.DecodeResponse(poll_cmd, strResponse, deviceAddress);
                                    if (decodeResponse == "*" 
-                                       || (modReceived=="LAA_" && decodeResponse.IndexOf("NONE")>=0) )
+                                       || (poll_cmd=="LAA_" && decodeResponse.IndexOf("NONE")>=0) )
                                     {
                                         getNextEvent = false;
                                         if (stAlarmsHistory == "") stAlarmsHistory = "No New Events";
                                         else stAlarmsHistory += VALNEVIOUtil.NewLine;
-                                        device.EvaluateDeviceResponse(modReceived.Substring(0, 3), stAlarmsHistory);
+                                        device.EvaluateDeviceResponse(poll_cmd.Substring(0, 3), stAlarmsHistory);
                                     }
                                     else if (decodeResponse.IndexOf("Error:") <= -1 && decodeResponse != "*")
                                     {
@@ -462,11 +462,11 @@ namespace MINEFEN
                                 }
                                 break;
                             default:
-                                strResponse = VALNEVIOUtil.SendSerialData(modReceived, deviceAddress);
-                                decodeResponse = VALNEVIOUtil.DecodeResponse(modReceived, strResponse, deviceAddress);
-                                if (modReceived.IndexOf("_") >= 0)
-                                    device.EvaluateDeviceResponse(modReceived.Remove(modReceived.IndexOf('_'), modReceived.Length - modReceived.IndexOf('_')), decodeResponse);
-                                else device.EvaluateDeviceResponse(modReceived.Substring(0, 3), decodeResponse);
+                                strResponse = VALNEVIOUtil.SendSerialData(poll_cmd, deviceAddress);
+                                decodeResponse = VALNEVIOUtil.DecodeResponse(poll_cmd, strResponse, deviceAddress);
+                                if (poll_cmd.IndexOf("_") >= 0)
+                                    device.EvaluateDeviceResponse(poll_cmd.Remove(poll_cmd.IndexOf('_'), poll_cmd.Length - poll_cmd.IndexOf('_')), decodeResponse);
+                                else device.EvaluateDeviceResponse(poll_cmd.Substring(0, 3), decodeResponse);
                                 break;
                         } //switch
                     } //foreach
@@ -528,20 +528,20 @@ namespace MINEFEN
             if (VALNEVIOUtil.myPort != null && VALNEVIOUtil.myPort.IsOpen)
             {
                 string ShortString;
-                foreach (string modReceived in PollItems)
+                foreach (string poll_cmd in PollItems)
                 {
-                    resp = VALNEVIOUtil.SendSerialData(modReceived, deviceAddress);
-                    dresp = VALNEVIOUtil.DecodeResponse(modReceived, resp, deviceAddress);
+                    resp = VALNEVIOUtil.SendSerialData(poll_cmd, deviceAddress);
+                    dresp = VALNEVIOUtil.DecodeResponse(poll_cmd, resp, deviceAddress);
                     if (dresp != "" && dresp.IndexOf("Error") < 0)
                     {
-                        ShortString= VALNEVIOUtil.remove_cmd_identify(modReceived);
+                        ShortString= VALNEVIOUtil.remove_cmd_identify(poll_cmd);
                         if (ShortString == "SBO")
-                            device.EvaluateDeviceResponse(modReceived, dresp);
+                            device.EvaluateDeviceResponse(poll_cmd, dresp);
                         else 
                             device.EvaluateDeviceResponse(ShortString, dresp);
                     }
                     else if (dresp.IndexOf("Error") >= 0)
-                        errorString += modReceived + "  \t" + dresp;
+                        errorString += poll_cmd + "  \t" + dresp;
 
                 }
                 VALNEVIOUtil.CloseSerialConn();
@@ -553,8 +553,8 @@ namespace MINEFEN
         {
             Panel panelConfig;
             bool draw_ok = false;
-            int label_width = 20;
-            int label_left = 250;
+            int label_height = 20;
+            int label_width = 250;
             int label_top = 10;
             int label_lineheight = 13;
             switch (pageName)
@@ -586,15 +586,15 @@ namespace MINEFEN
                     panelConfig.AutoScroll = true;
                     panelConfig.Size = new System.Drawing.Size(290, 270);
 
-                    label_width = 20;
-                    label_left = 247;
+                    label_height = 20;
+                    label_width = 247;
                     label_top = 15;
                     foreach (VALNEVIODeviceStatus status in listofControls)
                     {
                         Label lbl = new Label();
                         lbl.Name = status.Name;
-                        lbl.Width = label_left;
-                        lbl.Height = label_width;
+                        lbl.Width = label_width;
+                        lbl.Height = label_height;
                         lbl.Left = 14;
                         lbl.Text = status.Label + ":   ";
                         lbl.Top = label_top;
@@ -675,14 +675,14 @@ namespace MINEFEN
                     // END MONITORED STATUS
                     #endregion
                 case "Stored Events/Alarms":
-                    Button btnBack1 = new Button();
-                    btnBack1.Name = "btnEventsBack";
-                    btnBack1.Width = 63;
-                    btnBack1.Height = 20;
-                    btnBack1.Left = 32;
-                    btnBack1.Top = 280;
-                    btnBack1.Text = "Back";
-                    btnBack1.Click += new EventHandler(this.btnBackGeneral_Click);
+                    Button btnEventsBack = new Button();
+                    btnEventsBack.Name = "btnEventsBack";
+                    btnEventsBack.Width = 63;
+                    btnEventsBack.Height = 20;
+                    btnEventsBack.Left = 32;
+                    btnEventsBack.Top = 280;
+                    btnEventsBack.Text = "Back";
+                    btnEventsBack.Click += new EventHandler(this.btnBackGeneral_Click);
 
                     Button btnEventsSave = new Button();
                     btnEventsSave.Name = "btnEventsSave";
@@ -693,25 +693,25 @@ namespace MINEFEN
                     btnEventsSave.Text = "Save Events";
                     btnEventsSave.Click += new EventHandler(this.btnEventSave_Click);
 
-                    frmDetailed1.Controls.Add(btnBack1);
+                    frmDetailed1.Controls.Add(btnEventsBack);
                     frmDetailed1.Controls.Add(btnEventsSave);
-                    label_width = 20;
-                    label_left = 184;
+                    label_height = 20;
+                    label_width = 184;
                     label_top = 15;
                     foreach (VALNEVIODeviceStatus status in listofControls)
                     {
                         string[] tokens = status.Label.Split(",".ToCharArray());
                         Label lbl = new Label();
                         lbl.Name = "lbl" + status.Name;
-                        lbl.Width = label_left;
-                        lbl.Height = label_width;
+                        lbl.Width = label_width;
+                        lbl.Height = label_height;
                         lbl.Left = 15;
                         lbl.Top = label_top;
                         lbl.Text = tokens[0] + ":";
                         Button btn = new Button();
                         btn.Name = "btn" + status.Name;
                         btn.Width = 54;
-                        btn.Height = label_width;
+                        btn.Height = label_height;
                         btn.Left = 208;
                         btn.Top = label_top - 3;
                         btn.Text = tokens[1];
@@ -770,23 +770,23 @@ namespace MINEFEN
 
                     frmDetailed1.Controls.Add(btnStatBack);
                     frmDetailed1.Controls.Add(btnStatSave);
-                    label_width = 20;
-                    label_left = 184;
+                    label_height = 20;
+                    label_width = 184;
                     label_top = 15;
                     foreach (VALNEVIODeviceStatus status in listofControls)
                     {
                         string[] tokens = status.Label.Split(",".ToCharArray());
                         Label lbl = new Label();
                         lbl.Name = "lbl" + status.Name;
-                        lbl.Width = label_left;
-                        lbl.Height = label_width;
+                        lbl.Width = label_width;
+                        lbl.Height = label_height;
                         lbl.Left = 15;
                         lbl.Top = label_top;
                         lbl.Text = tokens[0] + ":";
                         Button btn = new Button();
                         btn.Name = "btn" + status.Name;
                         btn.Width = 54;
-                        btn.Height = label_width;
+                        btn.Height = label_height;
                         btn.Left = 208;
                         btn.Top = label_top - 3;
                         btn.Text = tokens[1];
@@ -1456,8 +1456,8 @@ namespace MINEFEN
         {
             bool timer_enable = this.timer_device.Enabled;
             this.timer_device.Enabled = false;
-            frmDetailed parentS = frmDetailed1;
-            parentS.Enabled = false;
+            frmDetailed old_page = frmDetailed1;
+            old_page.Enabled = false;
             string semName = "VALNEVIO_" + frmRedundancy.CommPort;
             bool acquiredSem = false;
             System.Threading.Mutex sem = new System.Threading.Mutex(true, semName, out acquiredSem);
@@ -1531,9 +1531,9 @@ namespace MINEFEN
                         }
                         break;
                 }
-                parentS.Hide();
-                this.frmDetailed1.Text = parentS.Text;
-                VALNEVIOUtil.bg.Text = parentS.Text;
+                old_page.Hide();
+                this.frmDetailed1.Text = old_page.Text;
+                VALNEVIOUtil.bg.Text = old_page.Text;
                 frmDetailed1.BringToFront();
                 sem.ReleaseMutex();
             }
@@ -1685,10 +1685,10 @@ namespace MINEFEN
                             }
                         }
                     }
-                    string[] polltest = arrayList.ToArray();
-                    if (polltest.Length > 0)
+                    string[] apply_cmds = arrayList.ToArray();
+                    if (apply_cmds.Length > 0)
                     {
-                        PollItems(polltest, false);
+                        PollItems(apply_cmds, false);
                         if (errorString != "")
                         {
                             MessageBox.Show(errorString, "Device Info");
@@ -1713,8 +1713,8 @@ namespace MINEFEN
 
         private void refresh_config()
         {
-            frmDetailed parentS = frmDetailed1;
-            parentS.Enabled = false;
+            frmDetailed old_page = frmDetailed1;
+            old_page.Enabled = false;
 
             int selected_tab_index = 0;
             foreach (Control cc in frmDetailed1.Controls)
@@ -1737,9 +1737,9 @@ namespace MINEFEN
                 }
             }
 
-            parentS.Hide();
-            this.frmDetailed1.Text = parentS.Text;
-            VALNEVIOUtil.bg.Text = parentS.Text;
+            old_page.Hide();
+            this.frmDetailed1.Text = old_page.Text;
+            VALNEVIOUtil.bg.Text = old_page.Text;
 
             frmDetailed1.BringToFront();
         }
@@ -1786,25 +1786,25 @@ namespace MINEFEN
                     VALNEVIOUtil.PRB_show(this);
                     VALNEVIOUtil.PRB_set(device.StatPoll.Length);
 
-                    foreach (string modReceived in device.StatPoll)
+                    foreach (string poll_cmd in device.StatPoll)
                     {
-                        switch (modReceived)
+                        switch (poll_cmd)
                         {
                             case "ISP=":
-                                Response = VALNEVIOUtil.SendSerialData(modReceived, deviceAddress);
+                                Response = VALNEVIOUtil.SendSerialData(poll_cmd, deviceAddress);
                                 break;
 
                             case "RNS?":
                                 while (getNextEvent)
                                 {
-                                    Response = VALNEVIOUtil.SendSerialData(modReceived, deviceAddress);
-                                    decodeResponse = VALNEVIOUtil.DecodeResponse(modReceived, Response, deviceAddress);
+                                    Response = VALNEVIOUtil.SendSerialData(poll_cmd, deviceAddress);
+                                    decodeResponse = VALNEVIOUtil.DecodeResponse(poll_cmd, Response, deviceAddress);
                                     if (decodeResponse == "*")
                                     {
                                         getNextEvent = false;
                                         if (status == "") status = "No New Statistics";
                                         else status += VALNEVIOUtil.NewLine;
-                                        device.EvaluateDeviceResponse(modReceived.Substring(0, 3), status);
+                                        device.EvaluateDeviceResponse(poll_cmd.Substring(0, 3), status);
                                     }
                                     else if (decodeResponse.IndexOf("Error:") <= -1 && decodeResponse != "*")
                                     {
@@ -1820,11 +1820,11 @@ namespace MINEFEN
                                 }
                                 break;
                             default:
-                                Response = VALNEVIOUtil.SendSerialData(modReceived, deviceAddress);
-                                decodeResponse = VALNEVIOUtil.DecodeResponse(modReceived, Response, deviceAddress);
-                                if (modReceived.IndexOf("_") >= 0)
-                                    device.EvaluateDeviceResponse(modReceived.Remove(modReceived.IndexOf('_'), modReceived.Length - modReceived.IndexOf('_')), decodeResponse);
-                                else device.EvaluateDeviceResponse(modReceived.Substring(0, 3), decodeResponse);
+                                Response = VALNEVIOUtil.SendSerialData(poll_cmd, deviceAddress);
+                                decodeResponse = VALNEVIOUtil.DecodeResponse(poll_cmd, Response, deviceAddress);
+                                if (poll_cmd.IndexOf("_") >= 0)
+                                    device.EvaluateDeviceResponse(poll_cmd.Remove(poll_cmd.IndexOf('_'), poll_cmd.Length - poll_cmd.IndexOf('_')), decodeResponse);
+                                else device.EvaluateDeviceResponse(poll_cmd.Substring(0, 3), decodeResponse);
                                 break;
                         }
                     }

@@ -143,7 +143,7 @@ namespace MINEFEN
         public static int show_RLA(System.Windows.Forms.Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
             // these are from the KBD manual, but that's the _long_ names. The response string only uses these
-            string[,] rasKBD = new string[10, 2]
+            string[,] rlaKBD = new string[10, 2]
 				{	
 					{"P10VT","10V Power Supply"},
 					{"N5VLT","-5V Power Supply"},
@@ -171,11 +171,11 @@ namespace MINEFEN
                 // temp1 is the replacement displayed string
                 if (temp.Length == 2)
                 {
-                    for (int j = 0; j < rasKBD.Length / 2; j++)
+                    for (int j = 0; j < rlaKBD.Length / 2; j++)
                     {
-                        if (temp[0].IndexOf(rasKBD[j, 0]) >= 0)
+                        if (temp[0].IndexOf(rlaKBD[j, 0]) >= 0)
                         {
-                            label.Text = rasKBD[j, 1] + ":    " + temp[1];
+                            label.Text = rlaKBD[j, 1] + ":    " + temp[1];
                             break;
                         }
                     }
@@ -264,7 +264,7 @@ namespace MINEFEN
         public static int show_RLM(System.Windows.Forms.Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
             // these are from the KBD manual, but that's the _long_ names. The response string only uses these
-            string[,] rasKBD = new string[5, 3]
+            string[,] rlmKBD = new string[5, 3]
 				{	{"R10V5","+10V Power Supply","V"},
 					{"RP5_V","+5V RF Power Supply","V"},
 					{"RN5_V","-5V RF Power Supply","V"},
@@ -287,11 +287,11 @@ namespace MINEFEN
                 label.Text = "";
                 if (temp.Length == 2)
                 {
-                    for (int j = 0; j < rasKBD.Length / 3; j++)
+                    for (int j = 0; j < rlmKBD.Length / 3; j++)
                     {
-                        if (temp[0].IndexOf(rasKBD[j, 0]) >= 0)
+                        if (temp[0].IndexOf(rlmKBD[j, 0]) >= 0)
                         {
-                            label.Text = rasKBD[j, 1] + ":    " + temp[1] + " " + rasKBD[j, 2];
+                            label.Text = rlmKBD[j, 1] + ":    " + temp[1] + " " + rlmKBD[j, 2];
                             break;
                         }
                     }

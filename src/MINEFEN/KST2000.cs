@@ -110,7 +110,7 @@ namespace MINEFEN
 
         public static int show_FS(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
-            String[,] list_2 =
+            String[,] labels =
             {
                 { "US", "Up Converter Faults" },
                 { "HS", "HPA Faults" },
@@ -121,12 +121,12 @@ namespace MINEFEN
                 {"CES", "Common Equipment Faults"}
             };
 
-            return show_status(pnl, status, top, height, list_2);
+            return show_status(pnl, status, top, height, labels);
         }
 
         public static int show_CES(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
-            String[,] list_2 =
+            String[,] labels =
             {
                 { "-7V", "-7 Volt Power Supply" },
                 { "+7V", "+7 Volt Power Supply" },
@@ -138,61 +138,61 @@ namespace MINEFEN
                 { "RFLC", "Redundancy Fault Line" }
             };
 
-            return show_status(pnl, status, top, height, list_2);
+            return show_status(pnl, status, top, height, labels);
         }
 
         public static int show_RS(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
-            String[,] list_2 =
+            String[,] labels =
             {
                 { "REF", "Reference Source" },
                 { "72MHz", "Reference 72 MHz Lock" },
                 { "OSC", "Oscillator State" }
             };
 
-            return show_status(pnl, status, top, height, list_2);
+            return show_status(pnl, status, top, height, labels);
         }
 
         public static int show_AGS(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
-            String[,] list_2 =
+            String[,] labels =
             {
                 { "EIP", "AGC Excessive Input Power" },
                 { "IIP", "AGC Insufficient Input Power" },
                 { "LOOP", "AGC Loop Converge" }
             };
 
-            return show_status(pnl, status, top, height, list_2);
+            return show_status(pnl, status, top, height, labels);
         }
 
         public static int show_US(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
-            String[,] list_2 =
+            String[,] labels =
             {
                 { "LSSYN", "Up Converter S-Band Lock" },
                 { "LKSYN", "Up Converter Ku-Band Lock" },
                 { "PROG", "Up Converter Communications" }
             };
 
-            return show_status(pnl, status, top, height, list_2);
+            return show_status(pnl, status, top, height, labels);
         }
 
         public static int show_DS(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
-            String[,] list_2 =
+            String[,] labels =
             {
                 { "LLSYN", "Down Converter L-Band Lock" },
                 { "LKSYN", "Down Converter Ku-Band Lock" },
                 { "PROG", "Dn Converter Communications" }
             };
 
-            return show_status(pnl, status, top, height, list_2);
+            return show_status(pnl, status, top, height, labels);
         }
 
         public static int show_HS(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
 
-            String[,] list_2 =
+            String[,] labels =
             {
                 { "BV1", "Bias Voltage #1" },
                 { "BV2", "Bias Voltage #2" },
@@ -208,12 +208,12 @@ namespace MINEFEN
                 { "PROG", "HPA Communications" }
             };
 
-            return show_status(pnl, status, top, height, list_2);
+            return show_status(pnl, status, top, height, labels);
         }
 
         public static int show_MS(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
-            String[,] list_2 =
+            String[,] labels =
             {
                 { "UCT", "Up Converter Temperature" },
                 { "HPT", "HPA Temperature" },
@@ -224,18 +224,18 @@ namespace MINEFEN
                 { "HV", "High Voltage Status" }
             };
 
-            return show_status(pnl, status, top, height, list_2);
+            return show_status(pnl, status, top, height, labels);
         }
 
         public static int show_BS(Panel pnl, VALNEVIODeviceStatus status, int top, int height)
         {
-            String[,] list_2 =
+            String[,] labels =
             {
                 { "UL", "Backup Uplink Status" },
                 { "DL", "Backup Downlink Status" }
             };
 
-            return show_status(pnl, status, top, height, list_2);
+            return show_status(pnl, status, top, height, labels);
         }
 
 
@@ -256,7 +256,7 @@ namespace MINEFEN
             return top;
         }
 
-        public static int show_status(Panel pnl, VALNEVIODeviceStatus status, int top, int height, String[,] list_2)
+        public static int show_status(Panel pnl, VALNEVIODeviceStatus status, int top, int height, String[,] labels)
         {
             string[] sts = status.Value.Split('\r');
             for (int i = 0; i < sts.Length; i++)
@@ -267,10 +267,10 @@ namespace MINEFEN
 
                 string[] pair = my_stat.Split('_');
                 if (pair.Length == 2)
-                    for (int j = 0; j < list_2.Length / 2; j++)
-                        if (pair[0].IndexOf(list_2[j, 0]) >= 0)
+                    for (int j = 0; j < labels.Length / 2; j++)
+                        if (pair[0].IndexOf(labels[j, 0]) >= 0)
                         {
-                            tmp_lbl.Text = list_2[j, 1] + ":    " + pair[1];
+                            tmp_lbl.Text = labels[j, 1] + ":    " + pair[1];
                             break;
                         }
 
@@ -342,16 +342,16 @@ namespace MINEFEN
 
         public override System.Drawing.Color GetLinkColor(string _address)
         {
-            string return_data_1;
+            string response;
 
-            return_data_1 = VALNEVIOUtil.DecodeResponse("FS_", VALNEVIOUtil.SendSerialData("FS_", _address), _address);
-            EvaluateDeviceResponse("FS", return_data_1);
+            response = VALNEVIOUtil.DecodeResponse("FS_", VALNEVIOUtil.SendSerialData("FS_", _address), _address);
+            EvaluateDeviceResponse("FS", response);
             if (link_color_stat)
                 return System.Drawing.Color.Red;
             else        // don't need to check status of other things if detect a FLT being returned 
             {
-                return_data_1 = VALNEVIOUtil.DecodeResponse("RF_", VALNEVIOUtil.SendSerialData("RF_", _address), _address);
-                EvaluateDeviceResponse("RF", return_data_1);
+                response = VALNEVIOUtil.DecodeResponse("RF_", VALNEVIOUtil.SendSerialData("RF_", _address), _address);
+                EvaluateDeviceResponse("RF", response);
                 if (link_color_stat)
                     return System.Drawing.Color.Yellow;
                 else

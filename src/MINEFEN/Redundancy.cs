@@ -664,7 +664,7 @@ public class Redundancy : System.Windows.Forms.Form
 		Device device;
 		System.Drawing.Color link_color;
 		bool is_bold = false;
-		string devicemodel, address, power;
+		string devicemodel, address, found_model;
 		string forward_power = "";
 
 		VALNEVIOUtil.OpenSerialConn(BR, CommPort, PortFormat);
@@ -683,10 +683,10 @@ public class Redundancy : System.Windows.Forms.Form
 				devicemodel = pollItem.Value.ToString();
 				is_bold = false;
 				forward_power = "";
-				power = VALNEVIOUtil.FindModelType(address);
-				if (power == "")
+				found_model = VALNEVIOUtil.FindModelType(address);
+				if (found_model == "")
 					SetSummaryStatus(devicemodel, address, System.Drawing.Color.Blue, is_bold, forward_power);
-				else if (power == devicemodel || (power == "HPOD" && devicemodel == "SPOD"))
+				else if (found_model == devicemodel || (found_model == "HPOD" && devicemodel == "SPOD"))
 				{
 					device = VALNEVIOUtil.create_device(devicemodel, false);
 					link_color = device.GetLinkColor(address);
@@ -694,7 +694,7 @@ public class Redundancy : System.Windows.Forms.Form
 					forward_power = device.GetForwardPower(address);
 					SetSummaryStatus(devicemodel, address, link_color, is_bold, forward_power);
 
-					if (power == "HPOD" && !btnSwitchover.TabStop)
+					if (found_model == "HPOD" && !btnSwitchover.TabStop)
 					{
 						if (txtAmpAOnline.BackColor == System.Drawing.Color.LawnGreen)
 						{
@@ -774,7 +774,7 @@ public class Redundancy : System.Windows.Forms.Form
 	private void SetSummaryStatus(string devicemodel, string address, System.Drawing.Color link_color, bool is_bold, string forward_power)
 	{
 		int i;
-		System.Windows.Forms.TextBox outText, statusText, alphaText;
+		System.Windows.Forms.TextBox onlineText, statusText, powerText;
 		System.Windows.Forms.Label defLabel;
 		System.Windows.Forms.LinkLabel statusLink;
 		System.Windows.Forms.Label[] arrDefLabel = { lblAmpUA, lblAmpUB, lblTransUA, lblTransUB };
@@ -788,10 +788,10 @@ public class Redundancy : System.Windows.Forms.Form
 		{
 			if (arrAddText[i].Text.IndexOf(address) > -1 && arrDefLabel[i].Text.IndexOf(devicemodel) > -1)
 			{
-				outText = arrOnline[i];
+				onlineText = arrOnline[i];
 				defLabel = arrDefLabel[i];
 				statusText = arrStatus[i];
-				alphaText = arrPower[i];
+				powerText = arrPower[i];
 				statusLink = arrStatusLink[i];
 
 				if (link_color == System.Drawing.Color.Green)
@@ -803,11 +803,11 @@ public class Redundancy : System.Windows.Forms.Form
 
 				if (is_bold && link_color != System.Drawing.Color.Blue)
 				{
-					outText.BackColor = System.Drawing.Color.LawnGreen;
+					onlineText.BackColor = System.Drawing.Color.LawnGreen;
 				}
 				else
 				{
-					outText.BackColor = System.Drawing.Color.Black;
+					onlineText.BackColor = System.Drawing.Color.Black;
 				}
 
 				if (link_color == System.Drawing.Color.Blue ||
@@ -817,9 +817,9 @@ public class Redundancy : System.Windows.Forms.Form
 					statusLink.LinkColor = System.Drawing.Color.Black;
 
 				if (forward_power != "")
-					alphaText.Text = forward_power;
+					powerText.Text = forward_power;
 				else
-					alphaText.Text = "   ";
+					powerText.Text = "   ";
 
 				statusLink.Enabled = true;
 				break;
@@ -919,9 +919,9 @@ public class Redundancy : System.Windows.Forms.Form
 		else
 		{
 			this.Enabled = false;
-			string valnevio_instance_id = "VALNEVIO_" + CommPort;
+			string mutex_name = "VALNEVIO_" + CommPort;
 			bool createdNew = false;
-			System.Threading.Mutex m = new System.Threading.Mutex(true, valnevio_instance_id, out createdNew);
+			System.Threading.Mutex m = new System.Threading.Mutex(true, mutex_name, out createdNew);
 
 			if (!createdNew)
 			{
@@ -1068,9 +1068,9 @@ public class Redundancy : System.Windows.Forms.Form
 	{
 		timer_red.Enabled = false;
 		this.Enabled = false;
-		string valnevio_instance_id = "VALNEVIO_" + CommPort;
+		string mutex_name = "VALNEVIO_" + CommPort;
 		bool createdNew = false;
-		System.Threading.Mutex m = new System.Threading.Mutex(true, valnevio_instance_id, out createdNew);
+		System.Threading.Mutex m = new System.Threading.Mutex(true, mutex_name, out createdNew);
 
 		if (createdNew)
 		{

@@ -7,8 +7,8 @@ namespace MINEFEN
 {
     public static class VALNEVIOUtil
     {
-        public static String debug123_msg = "";
-        public static bool debug123 = true;
+        public static String debug_msg = "";
+        public static bool debug = true;
 
         public static SerialPort myPort;
         public static ProgressVALNEVIO PRB;
@@ -228,8 +228,8 @@ namespace MINEFEN
                             break;
                         }
 
-                        if(debug123)
-                            debug123_msg = debug123_msg + block_num.ToString() + " " ;
+                        if(debug)
+                            debug_msg = debug_msg + block_num.ToString() + " " ;
 
                         System.Threading.Thread.Sleep(300);
                     }
