@@ -12,7 +12,7 @@ namespace VALNEVIO.Tests
         public void Dispose() { StandIn.Dispose(); }
     }
 
-    // J2: TestConn, and the identification it rests on.
+    // TestConn, and the identification it rests on.
     public class TestConnTests : IClassFixture<AllModels>
     {
         readonly string port;
@@ -60,7 +60,7 @@ namespace VALNEVIO.Tests
         }
     }
 
-    // J3: Find Device resets the one device on the port to address 1 at 9600 baud.
+    // Find Device resets the one device on the port to address 1 at 9600 baud.
     public class FindDeviceTests
     {
         [Theory]
@@ -101,7 +101,7 @@ namespace VALNEVIO.Tests
         }
     }
 
-    // J4: Config changes one device's address, baud rate and port format.
+    // Config changes one device's address, baud rate and port format.
     public class ConnChangeTests
     {
         static ConnChange OpenConfig(Ui ui, ConnInfo conn)

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace VALNEVIO.Tests
 {
-    // J9 to J13: a device's pages, opened by its link on the system summary.
+    // A device's pages, opened by its link on the system summary.
     public class DeviceInfoTests
     {
         static DeviceInfo Open(Ui ui, StandIn standIn, string model, string address)

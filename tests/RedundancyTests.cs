@@ -6,7 +6,7 @@ using Xunit;
 
 namespace VALNEVIO.Tests
 {
-    // J5: Upload Firmware on a device in boot mode.
+    // Upload Firmware on a device in boot mode.
     public class FirmwareTests
     {
         [Fact]
@@ -45,7 +45,7 @@ namespace VALNEVIO.Tests
         }
     }
 
-    // J6 to J8: the system summary.
+    // The system summary.
     public class RedundancyTests
     {
         static Redundancy Summary(Ui ui, string port, string amp, string ampAddress, string trans, string transAddress)

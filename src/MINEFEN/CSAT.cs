@@ -86,7 +86,7 @@ namespace MINEFEN
 			AddEventsAlarm("LNA", "Stored Events,Get", 0);
 		}
 
-		#region Draw_Handler_Deleget Functions
+		#region Draw_Handler_Del Functions
 
 		/// <summary>
 		/// Device Status

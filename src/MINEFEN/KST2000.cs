@@ -292,7 +292,7 @@ namespace MINEFEN
             return top;
         }
 
-        public override void ConnChangeInit(ConnChange cc)      // A routine to implement the abstract method with the matching name
+        public override void ConnChangeInit(ConnChange cc)
         {
             cc.txtAddr.MaxLength = 3;
             cc.txtAddr.Enabled = true;
@@ -304,27 +304,27 @@ namespace MINEFEN
             cc.lblFormat2.Visible = true;
         }
 
-        public override string ChangeAddress(string current_address, string new_address)     // A routine to implement the abstract method with the matching name
+        public override string ChangeAddress(string current_address, string new_address)
         {
             return VALNEVIOUtil.DecodeResponse("AS_", VALNEVIOUtil.SendSerialData("AS_" + new_address, current_address), current_address);
         }
 
-        public override string GetAddress(string current_address)       // A routine to implement the abstract method with the matching name
+        public override string GetAddress(string current_address)
         {
             return VALNEVIOUtil.DecodeResponse("AS_", VALNEVIOUtil.SendSerialData("AS_", current_address), current_address);
         }
 
-        public override string ChangeBaud(string address, int baud_index)     // A routine to implement the abstract method with the matching name
+        public override string ChangeBaud(string address, int baud_index)
         {
             return VALNEVIOUtil.DecodeResponse("BR_", VALNEVIOUtil.SendSerialData("BR_" + this.baud_list[baud_index], address), address);
-        }  // End of the function ChangeBaud
+        }
 
-        public override string GetBaud(string address)      // A routine to implement the abstract method with the matching name
+        public override string GetBaud(string address)
         {
             return VALNEVIOUtil.DecodeResponse("BR_", VALNEVIOUtil.SendSerialData("BR_", address), address);
         }
 
-        public override string ChangePortFormat(string address, int port_index)      // A routine to implement the abstract method with the matching name
+        public override string ChangePortFormat(string address, int port_index)
         {
             if (port_index == 0)
                 return VALNEVIOUtil.DecodeResponse("PS_NO", VALNEVIOUtil.SendSerialData("PS_NO", address), address);
@@ -333,12 +333,12 @@ namespace MINEFEN
             else if (port_index == 2)
                 return VALNEVIOUtil.DecodeResponse("PS_OD", VALNEVIOUtil.SendSerialData("PS_OD", address), address);
             return "Error";
-        }     // End of ChangePortFormat
+        }
 
-        public override string GetPortFormat(string address)     // A routine to implement the abstract method with the matching name
+        public override string GetPortFormat(string address)
         {
             return VALNEVIOUtil.DecodeResponse("PS_", VALNEVIOUtil.SendSerialData("PS_", address), address);
-        }     // End of GetPortFormat
+        }
 
         public override System.Drawing.Color GetLinkColor(string _address)
         {
