@@ -286,7 +286,7 @@ namespace MINEFEN
                         if (Value.Length > FormatLength)
                             return Value.Remove(FormatLength, Value.Length - FormatLength);
                         else
-                            return Value.PadRight(Convert.ToInt32(format[1]), ' ');
+                            return Value.PadRight(FormatLength, ' ');
 
                     default:
                         try

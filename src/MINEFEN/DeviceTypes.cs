@@ -4,7 +4,7 @@ namespace MINEFEN
 {
     public delegate string Apply_Handler_Del(string new_val, string old_val);
 
-    public delegate int Draw_Handler_Del(Panel pn1, VALNEVIODeviceStatus status, int top, int height);
+    public delegate int Draw_Handler_Del(Panel pnl, VALNEVIODeviceStatus status, int top, int height);
 
     public enum SelectionType
     {

@@ -483,8 +483,7 @@ namespace MINEFEN
                         string[] stats = _response.Split('\r');
                         foreach (string s in stats)
                         {
-                            temp = s;
-                            string[] values = temp.Split('=');
+                            string[] values = s.Split('=');
                             if (values.Length == 2)
                             {
                                 if (values[1].IndexOf("ON") >= 0)

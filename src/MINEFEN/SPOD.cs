@@ -363,8 +363,8 @@ namespace MINEFEN
 
 		public override string GetAddress(string current_address)
 		{
-			string response2 = VALNEVIOUtil.SendSerialData("SPA?", current_address);
-			return VALNEVIOUtil.DecodeResponse("SPA?", response2, current_address);
+			string response = VALNEVIOUtil.SendSerialData("SPA?", current_address);
+			return VALNEVIOUtil.DecodeResponse("SPA?", response, current_address);
 		}
 
 		public override string ChangeBaud(string address, int baud_index)
