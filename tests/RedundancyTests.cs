@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using MINEFEN;
 using Xunit;
@@ -81,6 +82,8 @@ namespace VALNEVIO.Tests
                 Assert.Equal(Color.Yellow, Light(red, "txtTranAStatus"));
                 Assert.Equal("CSAT-005", red.linkTransA.Text);
                 Assert.True(red.timer_red.Enabled);
+                // the poll's progress window is closed, not left hidden
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), form => form is ProgressVALNEVIO);
 
                 Ui.Follow(red.linkStatus);
                 Assert.StartsWith("Online LED:\n  GREEN=Online", ui.LastMessage);

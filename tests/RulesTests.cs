@@ -34,8 +34,8 @@ namespace VALNEVIO.Tests
         [Fact]
         public void AddressIsPaddedWithZeros()
         {
-            Assert.Equal("007", VALNEVIOUtil.FormatAddress("7", 3, '\0'));
-            Assert.Equal("0012", VALNEVIOUtil.FormatAddress("0012", 3, '\0'));
+            Assert.Equal("007", VALNEVIOUtil.FormatAddress("7", 3, '0'));
+            Assert.Equal("0012", VALNEVIOUtil.FormatAddress("0012", 3, '0'));
         }
 
         [Theory]

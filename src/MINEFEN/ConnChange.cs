@@ -75,7 +75,7 @@ namespace MINEFEN
                     answer = device1.ChangeAddress(address, txtAddr.Text);
                     if (answer.IndexOf("Error") < 0)
                     {
-                        address = VALNEVIOUtil.FormatAddress(txtAddr.Text, 3, '\0');
+                        address = VALNEVIOUtil.FormatAddress(txtAddr.Text, 3, '0');
                         if (is_amp)
                             frmConnInfo.txtAmpAdd.Text = address;
                         else

@@ -654,12 +654,12 @@ namespace MINEFEN
         private void txtAmpAdd_Leave(object sender, EventArgs e)
         {
             if( txtAmpAdd.Text != "")
-                txtAmpAdd.Text = VALNEVIOUtil.FormatAddress(txtAmpAdd.Text, 3, '\0');
+                txtAmpAdd.Text = VALNEVIOUtil.FormatAddress(txtAmpAdd.Text, 3, '0');
         }
         private void txtTransAdd_Leave(object sender, EventArgs e)
         {
             if (txtTransAdd.Text != "")
-                txtTransAdd.Text = VALNEVIOUtil.FormatAddress(txtTransAdd.Text, 3, '\0');
+                txtTransAdd.Text = VALNEVIOUtil.FormatAddress(txtTransAdd.Text, 3, '0');
         }
 
         public Redundancy frmRed = new Redundancy();

@@ -1381,7 +1381,7 @@ namespace MINEFEN
 
         private void btnEventSave_Click(object sender, EventArgs e)
         {
-            StreamWriter fs;
+            StreamWriter fs = null;
             SaveFileDialog sd = new SaveFileDialog();
 
             try
@@ -1410,12 +1410,17 @@ namespace MINEFEN
             {
                 MessageBox.Show(exx.StackTrace + "\n" + exx.Message, "Device Info");
             }
+            finally
+            {
+                if (fs != null)
+                    fs.Close();
+            }
 
         }
 
         private void btnStatSave_Click(object sender, EventArgs e)
         {
-            StreamWriter fs;
+            StreamWriter fs = null;
             SaveFileDialog sd = new SaveFileDialog();
 
             try
@@ -1439,6 +1444,11 @@ namespace MINEFEN
             catch (Exception exx)
             {
                 MessageBox.Show(exx.StackTrace + "\n" + exx.Message, "Device Info");
+            }
+            finally
+            {
+                if (fs != null)
+                    fs.Close();
             }
 
         }

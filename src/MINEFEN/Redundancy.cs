@@ -968,7 +968,7 @@ public class Redundancy : System.Windows.Forms.Form
 		bool timerState = timer_red.Enabled;
 		timer_red.Enabled = false;
 
-		System.IO.StreamWriter myTextFileWriter;
+		System.IO.StreamWriter myTextFileWriter = null;
 		System.Windows.Forms.SaveFileDialog saveConnInfoFile = new System.Windows.Forms.SaveFileDialog();
 		try
 		{
@@ -991,6 +991,11 @@ public class Redundancy : System.Windows.Forms.Form
 		catch (Exception ex)
 		{
 			System.Windows.Forms.MessageBox.Show(ex.StackTrace + "\n" + ex.Message, "VALNEVIO");
+		}
+		finally
+		{
+			if (myTextFileWriter != null)
+				myTextFileWriter.Close();
 		}
 		timer_red.Enabled = timerState;
 	}
@@ -1055,13 +1060,13 @@ public class Redundancy : System.Windows.Forms.Form
 	private void txtAmpAddUB_Leave(object sender, System.EventArgs e)
 	{
 		if (txtAmpAddUB.Text != "")
-			txtAmpAddUB.Text = VALNEVIOUtil.FormatAddress(txtAmpAddUB.Text, 3, '\0');
+			txtAmpAddUB.Text = VALNEVIOUtil.FormatAddress(txtAmpAddUB.Text, 3, '0');
 	}
 
 	private void txtTransAddUB_Leave(object sender, System.EventArgs e)
 	{
 		if (txtTransAddUB.Text != "")
-			txtTransAddUB.Text = VALNEVIOUtil.FormatAddress(txtTransAddUB.Text, 3, '\0');
+			txtTransAddUB.Text = VALNEVIOUtil.FormatAddress(txtTransAddUB.Text, 3, '0');
 	}
 
 	private void timer_red_Tick(object sender, System.EventArgs e)

@@ -56,7 +56,7 @@ namespace MINEFEN
         {
             try
             {
-                PRB.Hide();
+                PRB.Close();
             }
             catch (Exception) { System.Windows.Forms.MessageBox.Show("PRB_close"); }
 
@@ -254,7 +254,7 @@ namespace MINEFEN
 
             for (int i = 0; i < padAmount; i++)
             {
-                padString = "0" + padString;
+                padString = _padChar + padString;
             }
 
             padString += _add;
